@@ -653,7 +653,7 @@ public class InfoViewController : ViewController
         browserItem.SetIsNew(false);
 
         if (createShortcutButton) {
-            createShortcutButton.GetComponentInChildren<Text>().text = "Creates shortcut";
+            createShortcutButton.GetComponentInChildren<Text>().text = "Create shortcut";
         }
 
         // The full view refresh redraws the buttons for the now-missing download.

@@ -110,6 +110,7 @@ public class SettingsViewController : ViewController
 
     public void OnLaunchRendererAreaTouch()
     {
+        LGRendererManager.ShowScreenSaver();
     }
 
     public void OnTermsOfServiceAreaTouch()

@@ -72,8 +72,25 @@ public class Startup : MonoBehaviour
     {
         // Kept across the scene load so the deep-link and log subscriptions stay live.
         DontDestroyOnLoad(this.gameObject);
+        // A second instance hands its startup item to the running one and quits.
+        if (IPC.IsInstanceAlreadyRunning())
+        {
+            if (!string.IsNullOrEmpty(browseritemToOpenAtStartup))
+            {
+                IPC.SendMessage("open", "browseritem", browseritemToOpenAtStartup);
+            }
+            Application.Quit();
+            return;
+        }
+        IPC.ListenForMessages(OnIPCMessage);
         StartCoroutine(LoadScene(browseritemToOpenAtStartup));
 	}
+
+    void OnApplicationQuit()
+    {
+        IPC.StopListening();
+        IPC.StopSingleInstance();
+    }
 
 	private static void OnIPCMessage(string action, string type, string id)
     {
