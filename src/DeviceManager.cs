@@ -24,8 +24,9 @@ public class DeviceManager : Singleton<DeviceManager> {
     }
 
     void Update() {
-        if (Application.internetReachability != reachability) {
-            reachability = Application.internetReachability;
+        NetworkReachability now = Application.internetReachability;
+        if (now != reachability) {
+            reachability = now;
             if (OnInternetConnectionStatusChanged != null) {
                 OnInternetConnectionStatusChanged(GetIsInternetConnected());
             }

@@ -134,16 +134,12 @@ public class ViewManager : Singleton<ViewManager> {
         if (type == typeof(GameObject)) {
             return AddChild(typeof(Transform), component.transform, name).gameObject;
         }
-        if (type.Assembly == typeof(ViewManager).Assembly) {
-            GameObject child = new GameObject(name);
-            child.transform.SetParent(component.transform);
-            Component built = child.AddComponent(type);
-            Layout(built);
-            return built;
-        }
         Component made = AddChild(type, component.transform, name);
         string handler;
-        if (made is Toggle && toggleHandlers.TryGetValue(name, out handler)) {
+        if (type.Assembly == typeof(ViewManager).Assembly) {
+            Layout(made);
+        }
+        else if (made is Toggle && toggleHandlers.TryGetValue(name, out handler)) {
             ((Toggle)made).onValueChanged.AddListener((UnityAction<bool>)Delegate.CreateDelegate(typeof(UnityAction<bool>), component, handler));
         }
         return made;

@@ -36,7 +36,7 @@ namespace UnityEngine
         {
             Time.Tick();
             frame++;
-            var behaviours = roots.ToList().SelectMany(r => r.Tree()).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
+            var behaviours = Behaviours();
             foreach (var b in behaviours.Where(b => b && b.enabledNow && !b.started))
             {
                 b.started = true;
@@ -49,9 +49,11 @@ namespace UnityEngine
                 if (!c.owner || !c.owner.gameObject.activeInHierarchy || !c.Step()) coroutines.Remove(c);
             }
             if (!quitting) return true;
-            foreach (var b in roots.ToList().SelectMany(r => r.Tree()).SelectMany(g => g.components.OfType<MonoBehaviour>())) b.Send("OnApplicationQuit");
+            foreach (var b in Behaviours()) b.Send("OnApplicationQuit");
             return false;
         }
+
+        static List<MonoBehaviour> Behaviours() => roots.ToList().SelectMany(r => r.Tree()).SelectMany(g => g.components.OfType<MonoBehaviour>()).ToList();
     }
 
     public class Object
