@@ -74,7 +74,7 @@ static class Program
             case "folder": FileBrowser.Answer(words.Length > 1 ? string.Join(" ", words.Skip(1)) : null); break;
             case "wait": return Time.realtimeSinceStartup + float.Parse(words[1]);
             case "screen":
-                foreach (var root in Host.Roots) Print(root, root.name);
+                foreach (var (obj, path) in All().Where(p => p.obj.activeInHierarchy && p.obj.hideFlags == HideFlags.None)) Print(obj, path);
                 if (GUIUtility.systemCopyBuffer != null) Console.WriteLine("Clipboard: " + GUIUtility.systemCopyBuffer);
                 break;
             case "quit": Application.Quit(); break;
@@ -88,22 +88,23 @@ static class Program
     /// <summary>The object at PATH, a/b/c from the root, where a leading part may be left out.</summary>
     static GameObject Find(string path)
     {
-        var all = Host.Roots.SelectMany(r => Walk(r, r.name)).Where(p => p.path == path || p.path.EndsWith("/" + path));
+        var all = All().Where(p => p.path == path || p.path.EndsWith("/" + path));
         return all.OrderBy(p => p.obj.activeInHierarchy ? 0 : 1).Select(p => p.obj).FirstOrDefault() ?? throw new ArgumentException("No object " + path);
     }
+
+    /// <summary>Every object with its path, parents before their children.</summary>
+    static System.Collections.Generic.IEnumerable<(GameObject obj, string path)> All() => Host.Roots.SelectMany(r => Walk(r, r.name));
 
     static System.Collections.Generic.IEnumerable<(GameObject obj, string path)> Walk(GameObject obj, string path) =>
         new[] { (obj, path) }.Concat(Enumerable.Range(0, obj.transform.childCount).Select(i => obj.transform.GetChild(i).gameObject).SelectMany(c => Walk(c, path + "/" + c.name)));
 
-    /// <summary>Prints each active object by path: a Text or InputField with its text, a Button, Toggle or RawImage with its state.</summary>
+    /// <summary>Prints an object by path: a Text or InputField with its text, a Button, Toggle or RawImage with its state.</summary>
     static void Print(GameObject obj, string path)
     {
-        if (!obj.activeInHierarchy || obj.hideFlags != HideFlags.None) return;
         var line = path + (obj.GetComponent<Text>() is Text text ? ": " + text.text : obj.GetComponent<InputField>() is InputField field ? ": " + field.text : "");
         if (obj.GetComponent<Selectable>() is Selectable s and (Button or Toggle))
             line += " [" + (s is Toggle t ? (t.isOn ? "on" : "off") : "button") + (s.interactable ? "" : ", not interactable") + "]";
         if (obj.GetComponent<RawImage>() is RawImage image) line += image.texture ? " [image]" : " [no image]";
         Console.WriteLine(line);
-        for (int i = 0; i < obj.transform.childCount; i++) Print(obj.transform.GetChild(i).gameObject, path + "/" + obj.transform.GetChild(i).gameObject.name);
     }
 }
