@@ -148,6 +148,8 @@ public class InfoViewController : ViewController
 
     public override void Refresh() {
         Init();
+        UpdateSettingsUI();
+        UpdateFocusUI();
         LayoutCard();
     }
 
@@ -275,8 +277,7 @@ public class InfoViewController : ViewController
 
             if (cardBridge.linkButton != null) {
                 string url = "http://showcase.example/app/" + browserItem.id + "/";
-                // Unlike the other buttons, this listener is added without clearing first, so
-                // every Refresh adds one more clipboard copy to the link button.
+                cardBridge.linkButton.onClick.RemoveAllListeners();
                 cardBridge.linkButton.onClick.AddListener(() => {
                     ShareManager.ShareClipboard(url);
                 });
@@ -325,6 +326,7 @@ public class InfoViewController : ViewController
             // Images have no action; videos play through the static action; programs install or
             // launch through the interactive action.
             if (browserItem.contentType == "image") {
+                cardBridge.actionButton.onClick.RemoveAllListeners();
                 cardBridge.SetActionState(CardBridge.ActionState.Static);
             }
             else if (browserItem.contentType == "video") {
@@ -359,8 +361,7 @@ public class InfoViewController : ViewController
             }
 
             if (cardBridge.killAppButton != null) {
-                // These listeners are also added without clearing, so they accumulate across
-                // refreshes.
+                cardBridge.killAppButton.onClick.RemoveAllListeners();
                 cardBridge.killAppButton.onClick.AddListener(() => LayoutManager.KillProcessById(BrowserItemID, true));
                 cardBridge.killAppButton.onClick.AddListener(() => UpdateFocusUI());
             }
@@ -681,7 +682,17 @@ public class InfoViewController : ViewController
         }
 
         AudioManager.PlaySoundEffect(AudioManager.SoundEffectType.Click);
+        // The item paged away from is logged as viewed, as closing the page logs it, and the view
+        // of the new item begins now.
+        if (!string.IsNullOrEmpty(BrowserItemID) && LayoutManager.ContentViewBeginTimes.ContainsKey(BrowserItemID)) {
+            LayoutManager.ActiveID = BrowserItemID;
+            LayoutManager.ActiveDuration = Time.realtimeSinceStartup - LayoutManager.ContentViewBeginTimes[BrowserItemID];
+            AnalyticsManager.LogEvent(AnalyticsManager.AnalyticEvent.ContentViewed);
+            LayoutManager.ActiveID = null;
+            LayoutManager.ActiveDuration = 0;
+        }
         BrowserItemID = id;
+        LayoutManager.ContentViewBeginTimes[id] = Time.realtimeSinceStartup;
 
         if (overviewButton != null) {
             // The overview button fires before Refresh, so any handler wired to it sees the new

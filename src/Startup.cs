@@ -41,6 +41,7 @@ public class Startup : MonoBehaviour
 
             if(on)
             {
+                Application.logMessageReceived -= HandleLog;
                 Application.logMessageReceived += HandleLog;
             }
             else

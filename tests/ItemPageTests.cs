@@ -24,14 +24,16 @@ public class ItemPageTests
     [Fact]
     public void PagingMovesThroughTheResultsWithinTheirBounds()
     {
-        var s = Play("type searchInputField e\nwait 1\nclick gridRoot/cube-demo\nscreen\nclick nextButton\nscreen\nwait 0.3\nkey RightArrow\nscreen\nwait 0.3\nkey LeftArrow\nscreen\nclick nextButton\nclick nextButton\nclick nextButton\nscreen").Split("> screen");
+        var s = Play("type searchInputField e\nwait 1\nclick gridRoot/cube-demo\nscreen\nclick nextButton\nscreen\nwait 0.3\nkey RightArrow\nscreen\nclick actionButton\nwait 0.3\nkey LeftArrow\nscreen\nclick nextButton\nclick nextButton\nclick nextButton\nscreen").Split("> screen");
         Assert.Contains("pageNumberText: 1/5", s[1]);
         Assert.Contains("previousButton [button, not interactable]", s[1]);
         Assert.Contains("Info/titleText: Ocean Waves", s[2]);
         Assert.Contains("pageNumberText: 3/5", s[3]);
+        Assert.DoesNotContain("Exception", s[3]);
         Assert.Contains("pageNumberText: 2/5", s[4]);
         Assert.Contains("pageNumberText: 5/5", s[5]);
         Assert.Contains("nextButton [button, not interactable]", s[5]);
+        Assert.Contains("<b>Best Available</b>", s[5]);
     }
 
     [Fact]
