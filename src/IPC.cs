@@ -102,10 +102,10 @@ public static class IPC
     {
         bool createdNew = false;
         // The Global\ prefix makes the named mutex visible across Windows sessions.
-        var m = string.Format("Global\\{0}", singleInstanceGUID);
+        var mutexName = string.Format("Global\\{0}", singleInstanceGUID);
         // Only the instance that created the mutex keeps it, owned, until StopSingleInstance
         // releases it.
-        singleInstanceMutex = new Mutex(initiallyOwned: true, name: m, createdNew: out createdNew);
+        singleInstanceMutex = new Mutex(initiallyOwned: true, name: mutexName, createdNew: out createdNew);
         if (!createdNew)
         {
             singleInstanceMutex = null;

@@ -350,10 +350,10 @@ public class InfoViewController : ViewController
                 LayoutManager.UpdateInteractiveUI(BrowserItemID, cardBridge);
 
                 if (primaryDownloadableItem != null) {
-                    float fProgress = primaryDownloadableItem.GetProgress();
+                    float progress = primaryDownloadableItem.GetProgress();
                     // Only a partial download (strictly between 0 and 1) resumes progress
                     // tracking; 0 means not started and 1 means complete.
-                    if (fProgress > 0 && fProgress < 1) {
+                    if (progress > 0 && progress < 1) {
                         LayoutManager.AddDownloadingItem(primaryDownloadableItem, cardBridge);
                         cardBridge.StartActionProgressUpdate(primaryDownloadableItem);
                     }
@@ -373,7 +373,7 @@ public class InfoViewController : ViewController
 
             // The navigation bar shows when there are control hints, or in portrait when there are
             // tool types to list.
-            bool flag = false;
+            bool isNavigationBarActive = false;
             if (madeWithContainer != null) {
                 string types = browserItem.GetToolTypes();
                 if (madeWithText) {
@@ -381,7 +381,7 @@ public class InfoViewController : ViewController
                 }
                 madeWithContainer.SetActive(!string.IsNullOrEmpty(types));
                 if (ViewManager.GetOrientation() == ViewManager.OrientationMode.Portrait) {
-                    flag = !string.IsNullOrEmpty(types);
+                    isNavigationBarActive = !string.IsNullOrEmpty(types);
                 }
             }
 
@@ -391,7 +391,7 @@ public class InfoViewController : ViewController
                                       !string.IsNullOrEmpty(browserItem.controls.RIGHT_LG_BTN) ||
                                       !string.IsNullOrEmpty(browserItem.controls.CIRCLE_LG_BTN)));
             if (isControlsActive) {
-                flag = true;
+                isNavigationBarActive = true;
                 // Each slot is bounds- and null-checked, so a shorter or partly empty array just
                 // skips the missing labels.
                 if (buttonDescriptionTexts.Length > 0 && buttonDescriptionTexts[0] != null) {
@@ -412,7 +412,7 @@ public class InfoViewController : ViewController
             }
 
             if (navigationBarRootObject != null) {
-                navigationBarRootObject.SetActive(flag);
+                navigationBarRootObject.SetActive(isNavigationBarActive);
             }
         }
     }

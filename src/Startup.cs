@@ -107,12 +107,12 @@ public class Startup : MonoBehaviour
         }
     }
 
-    void LinkActivated(LinkActivation s)
+    void LinkActivated(LinkActivation linkActivation)
     {
         var prefix = $"{urlProtocol}://lib/browseritem" ;
-        if (s.Uri.StartsWith(prefix))
+        if (linkActivation.Uri.StartsWith(prefix))
         {
-            var browserItemId = s.Uri.Substring(prefix.Length);
+            var browserItemId = linkActivation.Uri.Substring(prefix.Length);
             Debug.Log("saving browseritem id for later " + browserItemId);
             browseritemToOpenAtStartup = browserItemId ;
 
@@ -121,7 +121,7 @@ public class Startup : MonoBehaviour
         }
         else
         {
-            Debug.LogWarning("unrecognized deep link: " + s.Uri);
+            Debug.LogWarning("unrecognized deep link: " + linkActivation.Uri);
         }
     }
 

@@ -11,7 +11,7 @@ namespace ImaginationOverflow.UniversalDeepLinking
         public LinkActivation(string uri) { Uri = uri; }
     }
 
-    public delegate void LinkActivationHandler(LinkActivation s);
+    public delegate void LinkActivationHandler(LinkActivation linkActivation);
 
     public class DeepLinkManager
     {
