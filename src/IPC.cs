@@ -75,7 +75,7 @@ public static class IPC
         Debug.Log("watching " + ipcPath);
         watcher = new FileSystemWatcher(ipcPath, "*" + extension);
         watcher.IncludeSubdirectories = false;
-        watcher.Created += new FileSystemEventHandler(_OnFileCreated);
+        watcher.Created += _OnFileCreated;
         watcher.EnableRaisingEvents = true;
     }
 

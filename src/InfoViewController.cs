@@ -88,12 +88,10 @@ public class InfoViewController : ViewController
     void Init() {
         bool isFocus = true;
 
+        // Single screen is always forced, so the Windows hint is always hidden and the OSX hint
+        // always shown, whatever the orientation.
         bool isForceSinglescreen = true;
         bool isOrientationPortrait = ViewManager.GetOrientation() == ViewManager.OrientationMode.Portrait;
-
-        // The Windows hint is therefore always hidden and the OSX hint always shown, whatever the
-        // orientation.
-        isForceSinglescreen = true;
 
         if (resolutionDialogSettingsWINHintRootObject != null) {
             resolutionDialogSettingsWINHintRootObject.SetActive(!isForceSinglescreen);

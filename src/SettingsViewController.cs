@@ -76,7 +76,7 @@ public class SettingsViewController : ViewController
     /// </summary>
     public void OnAudioAreaTouch(bool on)
     {
-        if (on == true)
+        if (on)
         {
             AudioManager.Unmute();
         }
